@@ -14,7 +14,7 @@ namespace LongChat
         public FormAnalysis(List<AnalysisData> listAnalysisData, BitArray testBits)
         {
             this.InitializeComponent();
-            this.labelBits.Text = "Reference bits: " + string.Concat(testBits.Cast<bool>().Select(b => b ? "1" : "0"));
+            this.labelBits.Text = "Reference bits: " + string.Concat(testBits.Cast<bool>().Select((b, i) => (i % 8 == 0 ? " " : "") + (b ? "1" : "0")));
             this.dataGridView.DataSource = listAnalysisData;
         }
 
@@ -41,13 +41,13 @@ namespace LongChat
             this.dataGridView.Location = new System.Drawing.Point(12, 36);
             this.dataGridView.Name = "dataGridView";
             this.dataGridView.ReadOnly = true;
-            this.dataGridView.Size = new System.Drawing.Size(460, 360);
+            this.dataGridView.Size = new System.Drawing.Size(536, 360);
             this.dataGridView.TabIndex = 0;
             // 
             // closeButton
             // 
             this.closeButton.DialogResult = System.Windows.Forms.DialogResult.OK;
-            this.closeButton.Location = new System.Drawing.Point(382, 408);
+            this.closeButton.Location = new System.Drawing.Point(458, 408);
             this.closeButton.Name = "closeButton";
             this.closeButton.Size = new System.Drawing.Size(90, 28);
             this.closeButton.TabIndex = 1;
@@ -57,7 +57,7 @@ namespace LongChat
             // 
             this.AcceptButton = this.closeButton;
             this.CancelButton = this.closeButton;
-            this.ClientSize = new System.Drawing.Size(484, 448);
+            this.ClientSize = new System.Drawing.Size(560, 448);
             this.Controls.Add(this.labelBits);
             this.Controls.Add(this.dataGridView);
             this.Controls.Add(this.closeButton);
