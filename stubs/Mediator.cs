@@ -5,7 +5,7 @@ using System;
 
 namespace Mediator
 {
-    public enum RigMode { USB, LSB, PacketUSB, PacketLSB, CW, AM, FM }
+    public enum RigMode { USB, LSB, PacketUSB, PacketLSB }
 
     public enum RigLevel { RFPower }
 
