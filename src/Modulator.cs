@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -46,7 +47,10 @@ namespace LongChat
             ReedSolomonEncoder encoder = new ReedSolomonEncoder(field);
             short[] silence = new short[myChirps.chirpLengthPA];
             short[] gap = new short[gapLength];
-            short[] result = new short[0];
+            short[] preamble = ToSamples(myChirps.upChirpPaTx).Concat(gap)
+                .Concat(ToSamples(myChirps.downChirpPaTx)).Concat(gap)
+                .Concat(ToSamples(myChirps.upChirpPaTx)).ToArray();
+            List<short> result = new List<short>();
             for (int start = 0; start < text.Length; start += charsPerBlock)
             {
                 int[] data = TextToSymbols(text.Substring(start, Math.Min(charsPerBlock, text.Length - start)));
@@ -58,14 +62,12 @@ namespace LongChat
                     block[dataOnlyBL] = block.Take(dataOnlyBL).Aggregate(0, (a, b) => a ^ b);
                 }
                 encoder.Encode(block, parityLength);
-                result = result.Concat(silence)
-                    .Concat(ToSamples(myChirps.upChirpPaTx)).Concat(gap)
-                    .Concat(ToSamples(myChirps.downChirpPaTx)).Concat(gap)
-                    .Concat(ToSamples(myChirps.upChirpPaTx))
-                    .Concat(SymbolsToAudio(block))
-                    .Concat(silence).ToArray();
+                result.AddRange(silence);
+                result.AddRange(preamble);
+                result.AddRange(SymbolsToAudio(block));
+                result.AddRange(silence);
             }
-            audioBlock = result;
+            audioBlock = result.ToArray();
         }
 
         /// <summary>
