@@ -67,21 +67,7 @@ namespace LongChat
             }
             analysisButton.Visible = false;
             analysisButton.Enabled = false;
-            Global.PrimPoly = 0;
-            // PrimPoly is the field polynomial for GF(2^bitsPerSymbol). Its highest set bit is
-            // 2^bitsPerSymbol, for example 0x13 = x^4 + x + 1 for 4 bits. Any bitsPerSymbol
-            // outside 2..8 throws here and stops the form from being built.
-            switch (Global.Setup.bitsPerSymbol)
-            {
-                case 2: Global.PrimPoly = 0x07; break;
-                case 3: Global.PrimPoly = 0x0b; break;
-                case 4: Global.PrimPoly = 0x13; break;
-                case 5: Global.PrimPoly = 0x25; break;
-                case 6: Global.PrimPoly = 0x43; break;
-                case 7: Global.PrimPoly = 0x83; break;
-                case 8: Global.PrimPoly = 0x11d; break;
-                default: throw new Exception("Unsupported number of bits");
-            }
+            SetPrimPoly();
             this.Text = "LongChat  (" + Global.Setup.rigModel + ")";  // Global setup for program title
             int noiseLength;
             if (Global.Setup.noiseStdDve == 0)
@@ -590,6 +576,27 @@ namespace LongChat
             valuesRequiredForPeterC = Global.Setup.sampleRate / (2 * Global.Setup.f1);
             myNoise = new Noise(noiseLength, valuesRequiredForPeterC, Global.Setup.noiseMean, Global.Setup.noiseStdDve);
             myChirps = new Chirps(Global.Setup.sampleRate, Global.Setup.chirpRate, Global.Setup.f0, Global.Setup.f1);
+            myModulator = new Modulator(myChirps, Global.Setup.bitsPerSymbol, Global.Setup.dataOnlyBL);
+            SetPrimPoly();
+        }
+
+        private void SetPrimPoly()
+        {
+            Global.PrimPoly = 0;
+            // PrimPoly is the field polynomial for GF(2^bitsPerSymbol). Its highest set bit is
+            // 2^bitsPerSymbol, for example 0x13 = x^4 + x + 1 for 4 bits. Any bitsPerSymbol
+            // outside 2..8 throws here and stops the form from being built.
+            switch (Global.Setup.bitsPerSymbol)
+            {
+                case 2: Global.PrimPoly = 0x07; break;
+                case 3: Global.PrimPoly = 0x0b; break;
+                case 4: Global.PrimPoly = 0x13; break;
+                case 5: Global.PrimPoly = 0x25; break;
+                case 6: Global.PrimPoly = 0x43; break;
+                case 7: Global.PrimPoly = 0x83; break;
+                case 8: Global.PrimPoly = 0x11d; break;
+                default: throw new Exception("Unsupported number of bits");
+            }
         }
 
         private void ConnectToRig()
