@@ -339,9 +339,9 @@ namespace LongChat {
             // percent must be strictly between 0 and 1 for both segments to get a finite rate; at
             // 1 the second c is infinite but its loop runs zero times.
             c = (f1 - f0) * (chirpRate) / percent;
-            // Rounded first-segment length; the second segment fills whatever remains of the
-            // symbol.
-            chirpLength =  Convert.ToInt32(percent*sampleRate/ (chirpRate));
+            // Rounded first-segment length, at most the symbol; the second segment fills whatever
+            // remains of the symbol.
+            chirpLength = Math.Min(toReturn.Length, Convert.ToInt32(percent*sampleRate/ (chirpRate)));
             for (int i = 0; i < chirpLength; i++)
             {
                 toReturn[i] = Math.Sin(phase + 2d * Math.PI * (-1 * (c / 2) * sampleInterval * i * sampleInterval * i + ((double)f1 + freqShift) * sampleInterval * i));
@@ -362,7 +362,7 @@ namespace LongChat {
             // Same split as CreateDownUpChirpFlexible with the order reversed: rising from f0
             // first, then a negated fall from f1.
             c = (f1 - f0) * (chirpRate) / percent;
-            chirpLength = Convert.ToInt32(percent * sampleRate / (chirpRate));
+            chirpLength = Math.Min(toReturn.Length, Convert.ToInt32(percent * sampleRate / (chirpRate)));
             for (int i = 0; i < chirpLength; i++)
             {
                 toReturn[i] = Math.Sin(phase + 2d * Math.PI * (c / 2d * sampleInterval * i * sampleInterval * i + ((double)f0 + freqShift) * sampleInterval * i));

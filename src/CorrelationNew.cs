@@ -479,15 +479,15 @@ namespace LongChat
 		public double Correlate(int [] x, int [] y, ref int shiftHoriz, ref int shiftVert)
 		{
 			// Searches shifts from 0 up to the magnitudes passed in, returning at the first |r| of
-			// at least 0.99; otherwise the last-best shifts and value are written back. The
-			// combination of positive horizontal with negative vertical shift is never tried.
+			// at least 0.99; otherwise the last-best shifts and value are written back. A shift
+			// that would move the window outside y is passed over.
 			double currentCorrelation = 0.0,maxCorrelation = 0.0;
 			int savedShiftVert = shiftVert;
 			int savedShiftHoriz = shiftHoriz;
 			
 			for(int i=0;i<=Math.Abs(shiftVert);i++){
 				for(int j=0;j<=Math.Abs(shiftHoriz);j++){
-					currentCorrelation = Correlate(x,y,j,i);
+					currentCorrelation = CorrelateInRange(x,y,j,i);
 					if(Math.Abs(currentCorrelation) >= one) {
 						shiftVert = i;
 						shiftHoriz = j;
@@ -501,7 +501,7 @@ namespace LongChat
 					// The zero shift is tried once only, since its negated forms are the same
 					// shift.
 					if(i != 0 || j != 0) {
-						currentCorrelation= Correlate(x,y,-j,i);		
+						currentCorrelation= CorrelateInRange(x,y,-j,i);		
 						if(Math.Abs(currentCorrelation) >= one) {
 							shiftVert = i;
 							shiftHoriz = -j;
@@ -511,7 +511,7 @@ namespace LongChat
 							savedShiftVert = i;
 							savedShiftHoriz = -j;
 						}
-						currentCorrelation= Correlate(x,y,-j,-i);		
+						currentCorrelation= CorrelateInRange(x,y,-j,-i);		
 						if(Math.Abs(currentCorrelation) >= one) {
 							shiftVert = -i;
 							shiftHoriz = -j;
@@ -521,6 +521,16 @@ namespace LongChat
 							savedShiftVert = -i;
 							savedShiftHoriz = -j;
 						}
+						currentCorrelation= CorrelateInRange(x,y,j,-i);
+						if(Math.Abs(currentCorrelation) >= one) {
+							shiftVert = -i;
+							shiftHoriz = j;
+							return currentCorrelation;
+						} else if(Math.Abs(currentCorrelation) >= Math.Abs(maxCorrelation)) {
+							maxCorrelation = currentCorrelation;
+							savedShiftVert = -i;
+							savedShiftHoriz = j;
+						}
 					}
 				}
 			}
@@ -528,6 +538,16 @@ namespace LongChat
 			shiftHoriz = savedShiftHoriz;
 			shiftVert = savedShiftVert;
 			return maxCorrelation;
+		}
+
+		/// <summary>
+		/// A search's step: a shift that would move the window outside y gives NaN, which no
+		/// comparison in the searches takes. A zero horizontal shift always goes on to Correlate's checks.
+		/// </summary>
+		private double CorrelateInRange(int[] x, int[] y, int shiftHoriz, int shiftVert)
+		{
+			if(shiftHoriz != 0 && (start+shiftHoriz < 0 || end+shiftHoriz >= y.Length)) return double.NaN;
+			return Correlate(x,y,shiftHoriz,shiftVert);
 		}
 
 		/// <summary>
@@ -541,7 +561,7 @@ namespace LongChat
 
 			for(int i=0;i<=Math.Abs(shiftVert);i++){
 				for(int j=0;j<=Math.Abs(shiftHoriz);j++){
-					currentCorrelation = Correlate(x,y,j,i);
+					currentCorrelation = CorrelateInRange(x,y,j,i);
 					if(Math.Abs(currentCorrelation) >= threshold) {
 						shiftHoriz = j;
 						shiftVert = i;
@@ -550,16 +570,23 @@ namespace LongChat
 					}
 
 					if(i != 0 || j != 0) {
-						currentCorrelation= Correlate(x,y,-j,i);		
+						currentCorrelation= CorrelateInRange(x,y,-j,i);		
 						if(Math.Abs(currentCorrelation) >= threshold) {
 							shiftHoriz = -j;
 							shiftVert = i;
 							threshold = currentCorrelation;
 							return true;
 						}
-						currentCorrelation= Correlate(x,y,-j,-i);		
+						currentCorrelation= CorrelateInRange(x,y,-j,-i);		
 						if(Math.Abs(currentCorrelation) >= threshold) {
 							shiftHoriz = -j;
+							shiftVert = -i;
+							threshold = currentCorrelation;
+							return true;
+						}
+						currentCorrelation= CorrelateInRange(x,y,j,-i);
+						if(Math.Abs(currentCorrelation) >= threshold) {
+							shiftHoriz = j;
 							shiftVert = -i;
 							threshold = currentCorrelation;
 							return true;

@@ -437,7 +437,7 @@ namespace LongChat
                                     // Converts the timing offset in samples to a frequency shift
                                     // in Hz using the preamble chirp slope (chirpRatePA *
                                     // bandwidth / sampleRate Hz per sample).
-                                    int shiftedFreq = Convert.ToInt32(timingOffset * (myChirps.chirpRatePA * (myChirps.f1 - myChirps.f0) / (1.0 * myChirps.sampleRate)));
+                                    shiftedFreq = Convert.ToInt32(timingOffset * (myChirps.chirpRatePA * (myChirps.f1 - myChirps.f0) / (1.0 * myChirps.sampleRate)));
 
                                     // The symbol reference chirps are rebuilt with the measured
                                     // shift so symbol correlation matches the received frequency;

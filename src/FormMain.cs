@@ -603,8 +603,7 @@ namespace LongChat
         {
             if (connectButton.Text == "Disconnect")
             {
-                rig.Stop();
-                rig.Close();
+                // The acquisition loop stops and closes the rig as it exits.
                 NonSetup.programState = Global.ProgramStates.disconnected;
                 return;
             }
@@ -751,10 +750,15 @@ namespace LongChat
         }
 
         /// <summary>
-        /// This only signals the acquisition loop. The rig is closed when that loop exits.
+        /// This stops the sound devices if connected and signals the acquisition loop. The rig is
+        /// closed when that loop exits.
         /// </summary>
         private void FormMain_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (connectButton.Text == "Disconnect")
+            {
+                this.WaveInStop();
+            }
             this.acqThreadIsAborting = true;
         }
 

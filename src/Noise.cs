@@ -28,10 +28,10 @@ namespace LongChat
 
             rmsNoisePower = 0;
 
-            // Output is then length zeros whatever mean or upscale is, and rmsNoisePower stays 0.
+            // Output is then zeros whatever mean is, as many as the branch below gives, and rmsNoisePower stays 0.
             if (stdDev == 0)   // Gaussianwhitenoise produces divide by zero.  
             {
-                noiseArray = new double[length];
+                noiseArray = new double[upscale > 1 ? length * upscale : length];
                 // do not compute rms noise power, and noise array = zeros, saving much execution time.
             }
             else

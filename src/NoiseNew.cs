@@ -63,7 +63,7 @@ namespace LongChat
                     {
                         // Stops once the output is full; with length 8 and upscale 4 this happens
                         // at i = 2, so the last raw sample only ends the previous ramp.
-                        if (i*upscale == length)
+                        if (i*upscale >= length)
                             break;
                         noiseArray[i * upscale] = tempArray[i];
                         double step = tempArray[i + 1] - tempArray[i];

@@ -84,6 +84,17 @@ namespace LongChat.Tests
         }
 
         [Fact]
+        public void ChirpRateThatDoesNotDivideTheSampleRate_TextStillComesBack()
+        {
+            Global.Setup.chirpRate = 12;   // 8000 / 12 = 666.7 samples a symbol, rounded up at percent 1
+
+            List<string> messages = SendAndReceive();
+
+            Assert.Equal(text, string.Concat(messages).TrimEnd('\0'));
+            Assert.True(Global.DecodeResult);
+        }
+
+        [Fact]
         public void WithCheckSum_GoodBlocksGiveChecksumZero()
         {
             Global.Setup.isCheckSum = true;
