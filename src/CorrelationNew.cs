@@ -542,7 +542,8 @@ namespace LongChat
 
 		/// <summary>
 		/// A search's step: a shift that would move the window outside y gives NaN, which no
-		/// comparison in the searches takes. A zero horizontal shift always goes on to Correlate's checks.
+		/// comparison in the searches takes. A zero horizontal shift always goes on to Correlate's
+		/// checks.
 		/// </summary>
 		private double CorrelateInRange(int[] x, int[] y, int shiftHoriz, int shiftVert)
 		{

@@ -28,7 +28,8 @@ namespace LongChat
 
             rmsNoisePower = 0;
 
-            // Output is then zeros whatever mean is, as many as the branch below gives, and rmsNoisePower stays 0.
+            // Output is then zeros whatever mean is, as many as the branch below gives, and
+            // rmsNoisePower stays 0.
             if (stdDev == 0)   // Gaussianwhitenoise produces divide by zero.  
             {
                 noiseArray = new double[upscale > 1 ? length * upscale : length];
