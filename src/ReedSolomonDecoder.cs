@@ -26,7 +26,7 @@ namespace LongChat
         /// <param name="twoS">number of error-correction code-words present in received</param>
         public bool Decode(int[] received, int twoS)
         {
-            return Decode(received, twoS, (int[]) null);
+            return Decode(received, twoS, null);
         }
 
         /// <summary>
@@ -40,14 +40,14 @@ namespace LongChat
         public bool Decode(int[] received, int twoS, int[] erasurePos)
         {
             // A code word holds at most Size - 1 symbols; with a field of size 256, that is 255.
-            if (received.Length >= (int)field.Size)
+            if (received.Length >= field.Size)
                 throw new ArgumentException("Message is too long for this field", "received");
             if (twoS <= 0)
                 throw new ArgumentException("No error correction bytes provided", "twoS");
             if (received.Length - twoS <= 0)
                 throw new ArgumentException("No data bytes provided", "twoS");
-            int[] signalArray = new int[twoS];
-            bool flag = true;
+            int[] syndromeCoefficients = new int[twoS];
+            bool noError = true;
             // Erased symbols are zeroed in the caller's array before the count check, so received
             // is changed even when false is returned. An erasure index outside received throws.
             if (erasurePos == null)
@@ -65,71 +65,71 @@ namespace LongChat
             if (erasurePos.Length > twoS)
                 return false;
 
-            GenericGFPoly genericGfPoly1 = new GenericGFPoly(field, received, false);
+            GenericGFPoly receivedPoly = new GenericGFPoly(field, received, false);
 
             // Syndromes are received evaluated at α^(index + GeneratorBase), stored in reverse so
             // syndrome 0 ends up last. All zero means no detectable error, and received is left as
             // is.
             for (int index = 0; index < twoS; ++index)
             {
-                int num = genericGfPoly1.evaluateAt(field.exp(index + (int) field.GeneratorBase));
-                signalArray[signalArray.Length - 1 - index] = num;
-                if (num != 0)
-                    flag = false;
+                int syndrome = receivedPoly.evaluateAt(field.exp(index + field.GeneratorBase));
+                syndromeCoefficients[syndromeCoefficients.Length - 1 - index] = syndrome;
+                if (syndrome != 0)
+                    noError = false;
             }
-            if (flag)
+            if (noError)
                 return true;
 
-            GenericGFPoly genericGfPoly2 = new GenericGFPoly(field, signalArray, false);
+            GenericGFPoly syndromePoly = new GenericGFPoly(field, syndromeCoefficients, false);
             // Forney syndromes remove the known erasures, so Berlekamp-Massey runs
             // erasurePos.Length fewer steps and looks only for unknown errors.
-            GenericGFPoly forneyPoly = this.calculateForneySyndromes(genericGfPoly2, erasurePos, received.Length);
+            GenericGFPoly forneyPoly = this.calculateForneySyndromes(syndromePoly, erasurePos, received.Length);
             GenericGFPoly errorLocator = this.runBerlekampMasseyAlgorithm(forneyPoly, erasurePos.Length);
             if (errorLocator == null)
                 return false;
             int[] errorLocations = this.findErrorLocations(errorLocator);
             if (errorLocations == null)
                 return false;
-            int[] numArray2 = new int[errorLocations.Length];
+            int[] errorPowers = new int[errorLocations.Length];
             for (int index = 0; index < errorLocations.Length; ++index)
-                numArray2[index] = field.log(errorLocations[index]);
+                errorPowers[index] = field.log(errorLocations[index]);
             int[] errataLocations = new int[erasurePos.Length];
             for (int index = 0; index < erasurePos.Length; ++index)
                 errataLocations[index] = received.Length - 1 - erasurePos[index];
-            // Errors first, then erasures; errorLocations1 and the magnitudes keep this order,
+            // Errors first, then erasures; allErrorLocations and the magnitudes keep this order,
             // which decides the received slot each magnitude corrects.
-            int[] errorPositions = new int[numArray2.Length + errataLocations.Length];
-            Array.Copy((Array)numArray2, 0, (Array)errorPositions, 0, numArray2.Length);
-            Array.Copy((Array)errataLocations, 0, (Array)errorPositions, numArray2.Length, errataLocations.Length);
+            int[] errorPositions = new int[errorPowers.Length + errataLocations.Length];
+            Array.Copy(errorPowers, 0, errorPositions, 0, errorPowers.Length);
+            Array.Copy(errataLocations, 0, errorPositions, errorPowers.Length, errataLocations.Length);
             GenericGFPoly errataLocator = this.findErrataLocator(errorPositions);
-            GenericGFPoly errorEvaluator = this.findErrorEvaluator(genericGfPoly2, errataLocator);
+            GenericGFPoly errorEvaluator = this.findErrorEvaluator(syndromePoly, errataLocator);
             if (errorEvaluator == null)
                 return false;
-            int[] errorLocations1 = new int[errorPositions.Length];
+            int[] allErrorLocations = new int[errorPositions.Length];
             for (int index = 0; index < errorPositions.Length; ++index)
-                errorLocations1[index] = field.exp(errorPositions[index]);
-            int[] errorMagnitudes = this.findErrorMagnitudes(errorEvaluator, errorLocations1);
+                allErrorLocations[index] = field.exp(errorPositions[index]);
+            int[] errorMagnitudes = this.findErrorMagnitudes(errorEvaluator, allErrorLocations);
             if (errorMagnitudes == null)
                 return false;
-            for (int index = 0; index < errorLocations1.Length; ++index)
+            for (int index = 0; index < allErrorLocations.Length; ++index)
             {
                 // A located power beyond the message gives a negative index, meaning the word
                 // cannot be decoded.
-                int num1 = received.Length - 1 - field.log(errorLocations1[index]);
-                if (num1 < 0)
+                int position = received.Length - 1 - field.log(allErrorLocations[index]);
+                if (position < 0)
                     return false;
-                received[num1] = GenericGF.addOrSubtract(received[num1], errorMagnitudes[index]);
+                received[position] = GenericGF.addOrSubtract(received[position], errorMagnitudes[index]);
             }
             // Checked again after correction: nonzero syndromes return false, with received
             // already changed.
-            GenericGFPoly genericGfPoly3 = new GenericGFPoly(field, received, false);
-            bool flag1 = false;
+            GenericGFPoly correctedPoly = new GenericGFPoly(field, received, false);
+            bool errorLeft = false;
             for (int index = 0; index < twoS; ++index)
             {
-                if (genericGfPoly3.evaluateAt(field.exp(index + (int) field.GeneratorBase)) != 0)
-                    flag1 = true;
+                if (correctedPoly.evaluateAt(field.exp(index + field.GeneratorBase)) != 0)
+                    errorLeft = true;
             }
-            return !flag1;
+            return !errorLeft;
 
         }
 
@@ -144,63 +144,53 @@ namespace LongChat
                 positionArray[index] = messageLength - 1 - positions[index];
             int length = syndromes.Coefficients.Length;
             var destinationArray = new int[syndromes.Coefficients.Length];
-            Array.Copy((Array) syndromes.Coefficients, 0, (Array) destinationArray, 0, syndromes.Coefficients.Length);
-            GenericGFPoly a = new GenericGFPoly(field, destinationArray, false);
+            Array.Copy(syndromes.Coefficients, 0, destinationArray, 0, syndromes.Coefficients.Length);
+            GenericGFPoly forneySyndromes = new GenericGFPoly(field, destinationArray, false);
             for (int index = 0; index < positions.Length; ++index)
             {
-                int b = field.exp(positionArray[index]);
+                int erasureLocation = field.exp(positionArray[index]);
                 // Goes up through the coefficients so each step reads coefficient + 1 before it is
                 // overwritten; the last one stays unchanged.
-                for (int coefficientIndex = 0; coefficientIndex < a.Coefficients.Length - 1; ++coefficientIndex)
-                    a.Coefficients[length - coefficientIndex - 1] = GenericGF.addOrSubtract(
-                        field.multiply(a.getCoefficient(coefficientIndex), b),
-                        a.getCoefficient(coefficientIndex + 1));
+                for (int coefficientIndex = 0; coefficientIndex < forneySyndromes.Coefficients.Length - 1; ++coefficientIndex)
+                    forneySyndromes.Coefficients[length - coefficientIndex - 1] = GenericGF.addOrSubtract(
+                        field.multiply(forneySyndromes.getCoefficient(coefficientIndex), erasureLocation),
+                        forneySyndromes.getCoefficient(coefficientIndex + 1));
             }
-            return a;
+            return forneySyndromes;
         }
 
-        /// <summary>
-        /// genericGfPoly1 is the error locator and genericGfPoly2 the previous one; index2 is each
-        /// step's discrepancy.
-        /// </summary>
         internal GenericGFPoly runBerlekampMasseyAlgorithm(GenericGFPoly syndrome, int erasureCount)
         {
-            GenericGFPoly genericGfPoly1 =  new GenericGFPoly(field, new int[1]
+            GenericGFPoly errorLocator = new GenericGFPoly(field, new int[] { 1 }, false);
+            GenericGFPoly previousLocator = new GenericGFPoly(field, new int[] { 1 }, false);
+            for (int step = 0; step < syndrome.Coefficients.Length - erasureCount; ++step)
             {
-                1
-            }, false);
-            GenericGFPoly genericGfPoly2 = new GenericGFPoly(field, new int[1]
-            {
-                1
-            }, false);
-            for (int index1 = 0; index1 < syndrome.Coefficients.Length - erasureCount; ++index1)
-            {
-                int index2 = syndrome.getCoefficient(index1);
-                for (int index3 = 1; index3 < genericGfPoly1.Coefficients.Length; ++index3)
-                    index2 ^= field.multiply(genericGfPoly1.getCoefficient(index3), syndrome.getCoefficient(index1 - index3));
-                List<int> intList = new List<int>((IEnumerable<int>) genericGfPoly2.Coefficients);
+                int discrepancy = syndrome.getCoefficient(step);
+                for (int term = 1; term < errorLocator.Coefficients.Length; ++term)
+                    discrepancy ^= field.multiply(errorLocator.getCoefficient(term), syndrome.getCoefficient(step - term));
+                List<int> shiftedCoefficients = new List<int>(previousLocator.Coefficients);
                 // Appending a zero shifts the previous locator up one power.
-                intList.Add(0);
-                genericGfPoly2 = new GenericGFPoly(field, intList.ToArray(), false);
-                if (index2 != 0)
+                shiftedCoefficients.Add(0);
+                previousLocator = new GenericGFPoly(field, shiftedCoefficients.ToArray(), false);
+                if (discrepancy != 0)
                 {
                     // When the old locator has grown longer, the two swap places, scaled by the
                     // discrepancy and its inverse, before the update.
-                    if (genericGfPoly2.Coefficients.Length > genericGfPoly1.Coefficients.Length)
+                    if (previousLocator.Coefficients.Length > errorLocator.Coefficients.Length)
                     {
-                        GenericGFPoly genericGfPoly3 = genericGfPoly2.multiply(index2);
-                        genericGfPoly2 = genericGfPoly1.multiply(field.inverse(index2));
-                        genericGfPoly1 = genericGfPoly3;
+                        GenericGFPoly scaledPrevious = previousLocator.multiply(discrepancy);
+                        previousLocator = errorLocator.multiply(field.inverse(discrepancy));
+                        errorLocator = scaledPrevious;
                     }
-                    genericGfPoly1 = genericGfPoly1.addOrSubtract(genericGfPoly2.multiply(index2));
+                    errorLocator = errorLocator.addOrSubtract(previousLocator.multiply(discrepancy));
                 }
             }
-            List<int> intList1 = new List<int>((IEnumerable<int>) genericGfPoly1.Coefficients);
+            List<int> locatorCoefficients = new List<int>(errorLocator.Coefficients);
             // Drops zero leading coefficients so Degree reflects the real error count.
-            while (System.Convert.ToBoolean(intList1.Count) && intList1[0] == 0)
-                intList1.RemoveAt(0);
-            genericGfPoly1 = new GenericGFPoly(field, intList1.ToArray(), false);
-            return genericGfPoly1;
+            while (locatorCoefficients.Count > 0 && locatorCoefficients[0] == 0)
+                locatorCoefficients.RemoveAt(0);
+            errorLocator = new GenericGFPoly(field, locatorCoefficients.ToArray(), false);
+            return errorLocator;
         }
 
 
@@ -209,31 +199,22 @@ namespace LongChat
         /// </summary>
         private GenericGFPoly findErrataLocator(int[] errorPositions)
         {
-            GenericGFPoly genericGfPoly = new GenericGFPoly(this.field, new int[1]
-            {
-                1
-            }, false);
+            GenericGFPoly errataLocator = new GenericGFPoly(this.field, new int[] { 1 }, false);
             foreach (int errorPosition in errorPositions)
-                genericGfPoly = genericGfPoly.multiply(new GenericGFPoly(this.field, new int[1]
-                {
-                    1
-                }, false).addOrSubtract(new GenericGFPoly(this.field, new int[2]
-                {
-                    this.field.exp(errorPosition),
-                    0
-                }, false)));
-            return genericGfPoly;
+                errataLocator = errataLocator.multiply(new GenericGFPoly(this.field, new int[] { 1 }, false).addOrSubtract(
+                    new GenericGFPoly(this.field, new int[] { this.field.exp(errorPosition), 0 }, false)));
+            return errataLocator;
         }
 
         /// <summary>
         /// Keeps the lowest deg Λ coefficients of syndrome × locator. Null when the locator is a
         /// constant, as nothing is then left to evaluate.
         /// </summary>
-        private GenericGFPoly findErrorEvaluator(GenericGFPoly syndrome, GenericGFPoly errataLocations)
+        private GenericGFPoly findErrorEvaluator(GenericGFPoly syndrome, GenericGFPoly errataLocator)
         {
-            int[] coefficients = syndrome.multiply(errataLocations).Coefficients;
-            int[] destinationArray = new int[errataLocations.Coefficients.Length - 1];
-            Array.Copy((Array)coefficients, coefficients.Length - errataLocations.Coefficients.Length + 1, (Array)destinationArray, 0, destinationArray.Length);
+            int[] coefficients = syndrome.multiply(errataLocator).Coefficients;
+            int[] destinationArray = new int[errataLocator.Coefficients.Length - 1];
+            Array.Copy(coefficients, coefficients.Length - errataLocator.Coefficients.Length + 1, destinationArray, 0, destinationArray.Length);
             if (destinationArray.Length == 0)
                 return null;
             return new GenericGFPoly(this.field, destinationArray, false);
@@ -249,21 +230,18 @@ namespace LongChat
             // For a degree-1 locator, the x coefficient is taken as the location directly,
             // skipping the search.
             if (degree == 1)
-                return new int[1]
-                {
-                    errorLocator.getCoefficient(1)
-                };
+                return new int[] { errorLocator.getCoefficient(1) };
             int[] errorLocations = new int[degree];
-            int num1 = 0;
-            for (int index = 1; index < this.field.Size && num1 < degree; ++index)
+            int rootCount = 0;
+            for (int index = 1; index < this.field.Size && rootCount < degree; ++index)
             {
                 if (errorLocator.evaluateAt(index) == 0)
                 {
-                    errorLocations[num1] = this.field.inverse(index);
-                    ++num1;
+                    errorLocations[rootCount] = this.field.inverse(index);
+                    ++rootCount;
                 }
             }
-            if (num1 != degree)
+            if (rootCount != degree)
                 return null;
             return errorLocations;
         }
@@ -276,20 +254,20 @@ namespace LongChat
         {
             int length = errorLocations.Length;
             int[] errorMagnitudes = new int[length];
-            for (int index1 = 0; index1 < length; ++index1)
+            for (int i = 0; i < length; ++i)
             {
-                int num1 = this.field.inverse(errorLocations[index1]);
-                int num2 = 1;
-                for (int index2 = 0; index2 < length; ++index2)
+                int locationInverse = this.field.inverse(errorLocations[i]);
+                int denominator = 1;
+                for (int j = 0; j < length; ++j)
                 {
-                    if (index1 != index2)
-                        num2 = this.field.multiply(num2, GenericGF.addOrSubtract(1, this.field.multiply(errorLocations[index2], num1)));
+                    if (i != j)
+                        denominator = this.field.multiply(denominator, GenericGF.addOrSubtract(1, this.field.multiply(errorLocations[j], locationInverse)));
                 }
-                if (num2 == 0)
+                if (denominator == 0)
                     return null;
-                errorMagnitudes[index1] = this.field.multiply(errorEvaluator.evaluateAt(num1), this.field.inverse(num2));
+                errorMagnitudes[i] = this.field.multiply(errorEvaluator.evaluateAt(locationInverse), this.field.inverse(denominator));
                 if (this.field.GeneratorBase != 0)
-                    errorMagnitudes[index1] = this.field.multiply(errorMagnitudes[index1], num1);
+                    errorMagnitudes[i] = this.field.multiply(errorMagnitudes[i], locationInverse);
             }
             return errorMagnitudes;
         }
