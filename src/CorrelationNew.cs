@@ -12,7 +12,7 @@ namespace LongChat
 		
 		private int shiftVert;
 		
-		private const double one = 0.99;
+		private const double nearlyOne = 0.99;
 		
 		private double[] fixedArray;
 		private double d1;
@@ -332,7 +332,6 @@ namespace LongChat
 		top = bot = 0;
 		
 		int yIndex = (_readPointer-m+1+yLen)%yLen;
-		yIndex = (_readPointer-m+1+yLen)%yLen;
 		for(int i=0;i<m;i++){
 		    top += fixedArray[i]*y[yIndex];
 		    bot += y[yIndex]*y[yIndex];
@@ -488,7 +487,7 @@ namespace LongChat
 			for(int i=0;i<=Math.Abs(shiftVert);i++){
 				for(int j=0;j<=Math.Abs(shiftHoriz);j++){
 					currentCorrelation = CorrelateInRange(x,y,j,i);
-					if(Math.Abs(currentCorrelation) >= one) {
+					if(Math.Abs(currentCorrelation) >= nearlyOne) {
 						shiftVert = i;
 						shiftHoriz = j;
 						return currentCorrelation;
@@ -502,7 +501,7 @@ namespace LongChat
 					// shift.
 					if(i != 0 || j != 0) {
 						currentCorrelation= CorrelateInRange(x,y,-j,i);		
-						if(Math.Abs(currentCorrelation) >= one) {
+						if(Math.Abs(currentCorrelation) >= nearlyOne) {
 							shiftVert = i;
 							shiftHoriz = -j;
 							return currentCorrelation;
@@ -512,7 +511,7 @@ namespace LongChat
 							savedShiftHoriz = -j;
 						}
 						currentCorrelation= CorrelateInRange(x,y,-j,-i);		
-						if(Math.Abs(currentCorrelation) >= one) {
+						if(Math.Abs(currentCorrelation) >= nearlyOne) {
 							shiftVert = -i;
 							shiftHoriz = -j;
 							return currentCorrelation;
@@ -522,7 +521,7 @@ namespace LongChat
 							savedShiftHoriz = -j;
 						}
 						currentCorrelation= CorrelateInRange(x,y,j,-i);
-						if(Math.Abs(currentCorrelation) >= one) {
+						if(Math.Abs(currentCorrelation) >= nearlyOne) {
 							shiftVert = -i;
 							shiftHoriz = j;
 							return currentCorrelation;
