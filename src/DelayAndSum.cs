@@ -43,7 +43,7 @@ namespace LongChat
         public double Mean()
         {
             // Divides by the window size even while it is still filling.
-            return sum/ (double)sumLength;
+            return sum/ sumLength;
         }
     }
 }

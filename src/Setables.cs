@@ -274,7 +274,7 @@ namespace LongChat
         /// </summary>
         public object Clone()
         {
-            return (Setables)this.MemberwiseClone();
+            return this.MemberwiseClone();
         }
 
     }

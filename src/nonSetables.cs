@@ -169,7 +169,7 @@ namespace LongChat
         /// </summary>
         public object Clone()
         {
-					return (NonSetables)this.MemberwiseClone();
+					return this.MemberwiseClone();
         }
     }
 }
